@@ -1,0 +1,5 @@
+public enum Gender_P
+{
+    Female,
+    Male
+}

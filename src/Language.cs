@@ -1,0 +1,5 @@
+public enum Language
+{
+    en,
+    ru
+}
