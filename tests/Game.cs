@@ -17,7 +17,7 @@ public sealed class Game : IDisposable
 {
     public readonly VoteServer server;
     public readonly string data;
-    private readonly int port;
+    public readonly int port;
     private readonly StringWriter output = new StringWriter();
 
     public Game(bool serverUp = true, string data = null, SystemLanguage language = SystemLanguage.English, int port = 0)
@@ -67,17 +67,17 @@ public sealed class Game : IDisposable
     /// <summary>
     /// From the menu to the mode screen, the mode, and the first person of the round.
     /// </summary>
-    public void Play(bool waifu = true)
+    public string Play(bool waifu = true)
     {
-        Run("wait 3", "click MenuController.GoToModeScreen", "wait 5", "click MenuController.GoToDesiredMode " + waifu.ToString().ToLower(), "wait 4");
+        return Run("wait 3", "click MenuController.GoToModeScreen", "wait 5", "click MenuController.GoToDesiredMode " + waifu.ToString().ToLower(), "wait 4");
     }
 
     /// <summary>
     /// One vote by a swipe, then a tap on the statistics for the next person.
     /// </summary>
-    public void Vote(string swipe)
+    public string Vote(string swipe)
     {
-        Run(swipe, "wait 1.5", "tap", "wait 2.5");
+        return Run(swipe, "wait 1.5", "tap", "wait 2.5");
     }
 
     public void BackToMenu()
