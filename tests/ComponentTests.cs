@@ -10,7 +10,7 @@ using Xunit;
 /// <summary>
 /// The components and assets that the scenes rest on (L1-L5), run by the engine stand-in.
 /// </summary>
-public class ComponentTests
+public class ComponentTests : System.IDisposable
 {
     private readonly string data = Directory.CreateTempSubdirectory().FullName;
 
@@ -29,6 +29,11 @@ public class ComponentTests
         Application.persistentDataPath = data;
         Application.version = version;
         Application.systemLanguage = language;
+    }
+
+    public void Dispose()
+    {
+        Directory.Delete(data, true);
     }
 
     private static void Frames(int count)

@@ -18,10 +18,12 @@ public sealed class Game : IDisposable
     public readonly VoteServer server;
     public readonly string data;
     public readonly int port;
+    private readonly bool ownsData;
     private readonly StringWriter output = new StringWriter();
 
     public Game(bool serverUp = true, string data = null, SystemLanguage language = SystemLanguage.English, int port = 0)
     {
+        ownsData = data == null;
         this.data = data ?? Directory.CreateTempSubdirectory().FullName;
         this.port = port > 0 ? port : FreePort();
         if (serverUp && port == 0)
@@ -89,6 +91,8 @@ public sealed class Game : IDisposable
     {
         if (server != null)
             server.Stop();
+        if (ownsData)
+            Directory.Delete(data, true);
     }
 
     private static int FreePort()

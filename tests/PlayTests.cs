@@ -96,6 +96,7 @@ public class PlayTests
         finally
         {
             Resources.root = original;
+            Directory.Delete(copy, true);
         }
     }
 

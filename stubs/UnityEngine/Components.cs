@@ -108,9 +108,7 @@ namespace UnityEngine
 
     public enum AnimatorUpdateMode
     {
-        Normal,
-        AnimatePhysics,
-        UnscaledTime
+        Normal
     }
 
     public struct AnimatorStateInfo
@@ -148,7 +146,6 @@ namespace UnityEngine
     public class AudioSource : Behaviour
     {
         public float volume = 1;
-        public float pitch = 1;
         public AudioClip clip;
         public bool loop;
 

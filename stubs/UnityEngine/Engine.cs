@@ -178,13 +178,6 @@ namespace UnityEngine
             return coroutine;
         }
 
-        internal static void StopCoroutines(MonoBehaviour owner)
-        {
-            foreach (Coroutine coroutine in coroutines)
-                if (coroutine.owner == (object)owner)
-                    coroutine.done = true;
-        }
-
         private static bool Ready(object wait)
         {
             if (wait is WaitForSeconds seconds)

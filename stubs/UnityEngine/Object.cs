@@ -240,11 +240,6 @@ namespace UnityEngine
         {
             routine.done = true;
         }
-
-        public void StopAllCoroutines()
-        {
-            Engine.StopCoroutines(this);
-        }
     }
 
     public class ScriptableObject : Object

@@ -15,7 +15,6 @@ namespace UnityEngine.UI
     public class Image : Graphic
     {
         public float fillAmount = 1;
-        public Sprite sprite;
         private Material ownMaterial;
 
         /// <summary>
