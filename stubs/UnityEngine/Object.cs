@@ -11,7 +11,7 @@ namespace UnityEngine
     public class Object
     {
         internal static readonly Dictionary<int, Object> live = new Dictionary<int, Object>();
-        internal static int lastRuntimeId;
+        private static int lastRuntimeId;
         private static long lastSerial;
 
         internal readonly long serial = ++lastSerial;
