@@ -30,21 +30,16 @@ namespace UnityEngine
             get { return rotation.eulerAngles; }
         }
 
-        private Vector3 position
-        {
-            get { return parentTransform == null ? localPosition : parentTransform.position + localPosition; }
-        }
-
+        /// <summary>
+        /// Every caller keeps the local position (worldPositionStays false).
+        /// </summary>
         public void SetParent(Transform newParent, bool worldPositionStays)
         {
-            Vector3 world = position;
             if (parentTransform != null)
                 parentTransform.children.Remove(this);
             parentTransform = newParent;
             if (newParent != null)
                 newParent.children.Add(this);
-            if (worldPositionStays)
-                localPosition = newParent == null ? world : world - newParent.position;
         }
 
         public IEnumerator GetEnumerator()

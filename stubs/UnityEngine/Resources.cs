@@ -88,7 +88,7 @@ namespace UnityEngine
 
         public static AsyncOperation UnloadUnusedAssets()
         {
-            return new AsyncOperation { isDone = true, progress = 1 };
+            return new AsyncOperation { isDone = true };
         }
     }
 

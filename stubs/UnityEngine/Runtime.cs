@@ -272,7 +272,6 @@ namespace UnityEngine
         internal string scene;
 
         public bool isDone { get; internal set; }
-        public float progress { get; internal set; }
         public bool allowSceneActivation { get; set; }
     }
 

@@ -60,7 +60,7 @@ namespace UnityEngine.SceneManagement
                 Debug.LogError("Scene '" + name + "' couldn't be loaded because it has not been registered");
                 return null;
             }
-            AsyncOperation operation = new AsyncOperation { scene = name, progress = 0.9f };
+            AsyncOperation operation = new AsyncOperation { scene = name };
             pending.Add(operation);
             return operation;
         }
@@ -71,7 +71,6 @@ namespace UnityEngine.SceneManagement
             if (ready == null)
                 return;
             LoadScene(ready.scene);
-            ready.progress = 1;
             ready.isDone = true;
         }
     }
