@@ -72,11 +72,11 @@ public class PlayerChoicesController : MonoBehaviour
 
     IEnumerator FirstStart()
     {
-        coloringJob = Job.make(FadeColor(camColor, 3.275f));
+        Job firstColoringJob = coloringJob = Job.make(FadeColor(camColor, 3.275f));
         InterfaceAnimator.SetTrigger("Loading");
         yield return new WaitForSeconds(InterfaceAnimator.GetCurrentAnimatorStateInfo(0).length);
         InterfaceAnimator.SetTrigger("First Start");
-        coloringJob.kill();
+        firstColoringJob.kill();
     }
 
     private void Update()
@@ -140,12 +140,12 @@ public class PlayerChoicesController : MonoBehaviour
     }
 
     /// <summary>
-    /// Each fixed step lerps by fixedDeltaTime * speed of the remaining gap. The loop runs only
-    /// while every channel differs by at least 0.001, then snaps to toColor.
+    /// Each fixed step lerps by fixedDeltaTime * speed of the remaining gap. The loop runs while
+    /// any channel differs by at least 0.001, then snaps to toColor.
     /// </summary>
     IEnumerator FadeColor(Color toColor, float speed)
     {
-        for (; (Mathf.Abs(mainCamera.backgroundColor.r - toColor.r) >= 0.001f) && (Mathf.Abs(mainCamera.backgroundColor.g - toColor.g) >= 0.001f) && (Mathf.Abs(mainCamera.backgroundColor.b - toColor.b) >= 0.001f);)
+        for (; (Mathf.Abs(mainCamera.backgroundColor.r - toColor.r) >= 0.001f) || (Mathf.Abs(mainCamera.backgroundColor.g - toColor.g) >= 0.001f) || (Mathf.Abs(mainCamera.backgroundColor.b - toColor.b) >= 0.001f);)
         {
             mainCamera.backgroundColor = Color.Lerp(mainCamera.backgroundColor, toColor, Time.fixedDeltaTime * speed);
             yield return new WaitForFixedUpdate();

@@ -308,8 +308,9 @@ public class WaifuOrLaifu : MonoBehaviour
             if (activeScreen == Screen.Main)
                 _imageRenderer.transform.localPosition = Vector3.Lerp(_imageRenderer.transform.localPosition, defaultRendererPos, Time.deltaTime * smoothFactor);
 
-            // A left swipe counts as Waifu and a right swipe as Laifu (see line 296).
-            if (inputMaster.lastSwipeDetected == InputMaster.SwipeStatus.Left || (inputMaster.lastSwipeDetected == InputMaster.SwipeStatus.Right && Mathf.Abs(inputMaster.swipeVectorX.x) >= swipeLengthNeeded))
+            // A left swipe counts as Waifu and a right swipe as Laifu (see line 296); either must be
+            // at least swipeLengthNeeded long.
+            if ((inputMaster.lastSwipeDetected == InputMaster.SwipeStatus.Left || inputMaster.lastSwipeDetected == InputMaster.SwipeStatus.Right) && Mathf.Abs(inputMaster.swipeVectorX.x) >= swipeLengthNeeded)
             {
                 if (activeScreen == Screen.Main)
                 {
@@ -390,9 +391,9 @@ public class WaifuOrLaifu : MonoBehaviour
 
     private IEnumerator FadeColor(Color toColor, float speed)
     {
-        // The loop stops as soon as any one channel is within 0.001. The assignment after it then
-        // sets the exact target colour.
-        while (Mathf.Abs(mainCamera.backgroundColor.r - toColor.r) >= 0.001f && Mathf.Abs(mainCamera.backgroundColor.g - toColor.g) >= 0.001f && Mathf.Abs(mainCamera.backgroundColor.b - toColor.b) >= 0.001f)
+        // The loop runs until every channel is within 0.001. The assignment after it then sets the
+        // exact target colour.
+        while (Mathf.Abs(mainCamera.backgroundColor.r - toColor.r) >= 0.001f || Mathf.Abs(mainCamera.backgroundColor.g - toColor.g) >= 0.001f || Mathf.Abs(mainCamera.backgroundColor.b - toColor.b) >= 0.001f)
         {
             // The step uses fixedDeltaTime with WaitForFixedUpdate, so it advances once per
             // physics tick. A speed of 0.5 * 6.55 gives a lerp factor of 3.275 per second.

@@ -101,7 +101,7 @@ public class PlayTests
     }
 
     [Fact]
-    public void P3_SwipeLeftVotesWaifuAndALongEnoughSwipeRightVotesLaifu()
+    public void P3_ALongEnoughSwipeLeftVotesWaifuAndRightVotesLaifu()
     {
         using Game game = new Game();
         game.Play();
@@ -124,7 +124,7 @@ public class PlayTests
         Person second = Current(game);
         total = second.total_votes;
         waifu = second.waifu_votes;
-        game.Run("swipe right 0.3", "wait 2");
+        game.Run("swipe right 0.3", "wait 2", "swipe left 0.3", "wait 2");
         Assert.Equal("Main Screen", game.Screen("animator InGameAnimator"));
         game.Run("swipe right", "wait 3.5");
         Assert.Equal("Laifu", game.Screen("text _theChosenOneText"));
