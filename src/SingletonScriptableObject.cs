@@ -13,9 +13,9 @@ public abstract class SingletonScriptableObject<T> : ScriptableObject where T : 
     {
         get
         {
-            if (!(bool)(Object)(object)SingletonScriptableObject<T>._instance || (Object)(object)SingletonScriptableObject<T>._instance == (Object)null)
-                SingletonScriptableObject<T>._instance = Resources.FindObjectsOfTypeAll<T>().FirstOrDefault<T>();
-            return SingletonScriptableObject<T>._instance;
+            if (!_instance || _instance == null)
+                _instance = Resources.FindObjectsOfTypeAll<T>().FirstOrDefault();
+            return _instance;
         }
     }
 }
