@@ -826,17 +826,15 @@ public class MenuController : MonoBehaviour
 
     IEnumerator ScaleObjectSmoothly(GameObject objectToScale, Vector3 vectorToScale, float speed)
     {
-        Vector3 temp = vectorToScale;
-
         // Convergence is tested on x only, so targets must differ from the current scale in x for
         // the loop to run.
-        while (Mathf.Abs(objectToScale.transform.localScale.x - temp.x) >= 0.001f)
+        while (Mathf.Abs(objectToScale.transform.localScale.x - vectorToScale.x) >= 0.001f)
         {
             objectToScale.transform.localScale = Vector3.Lerp
-                (objectToScale.transform.localScale, temp, Time.deltaTime * transitionSmoothFactor * speed);
+                (objectToScale.transform.localScale, vectorToScale, Time.deltaTime * transitionSmoothFactor * speed);
             yield return new WaitForEndOfFrame();
         }
-        objectToScale.transform.localScale = temp;
+        objectToScale.transform.localScale = vectorToScale;
     }
 
     IEnumerator RotateObjectSmoothly(GameObject objectToRotate, Vector3 vectorToRotate, float speed)

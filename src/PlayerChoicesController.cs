@@ -229,7 +229,6 @@ public class PlayerChoicesController : MonoBehaviour
         {
             coloringJob.kill();
         }
-        coloringJob.kill();
         coloringJob = Job.make(FadeColor(themeColor, 3.275f));
 
         float addTabSpace = 0;
@@ -256,7 +255,7 @@ public class PlayerChoicesController : MonoBehaviour
         // The prefab's Text order matters: index 0 is the name and index 2 is the percentage.
         textComps[0].text = person.FULL_NAME.ToUpper();
         // Uses a float division. For example, 3 of 7 votes gives 42.857, shown as 43.
-        textComps[2].text = Mathf.RoundToInt(((float)person.waifu_votes / (float)person.total_votes) * 100f).ToString();
+        textComps[2].text = Mathf.RoundToInt(((float)person.waifu_votes / person.total_votes) * 100f).ToString();
         CheckForElipsis(textComps[0], false);
     }    
 
@@ -267,19 +266,14 @@ public class PlayerChoicesController : MonoBehaviour
     /// </summary>
     private void CheckForElipsis(Text textComp, bool isEllipsis)
     {
-        float preferredWidth = 0f;
-        float maxWidth = 0f;
-
-        maxWidth = textComp.rectTransform.rect.width;
-        preferredWidth = LayoutUtility.GetPreferredWidth(textComp.rectTransform);
+        float maxWidth = textComp.rectTransform.rect.width;
+        float preferredWidth = LayoutUtility.GetPreferredWidth(textComp.rectTransform);
 
         if (preferredWidth > maxWidth)
         {
             textComp.text = textComp.text.Remove(textComp.text.Length - (isEllipsis?4:1)) + "...";
             CheckForElipsis(textComp, true);
         }
-        return;
-
     }
 
     /// <summary>

@@ -31,8 +31,8 @@ public class Preferences : SingletonScriptableObject<Preferences>
         // Russian is stored as 1 and anything else as 2. OnEnable reads every value other than 1
         // as English.
         PlayerPrefs.SetInt("LANG", LANG == Language.ru ? 1 : 2);
-        PlayerPrefs.SetInt("SOUND", SOUND == true ? 1 : 0);
-        PlayerPrefs.SetInt("noAds", noAds == true ? 1 : 0);
+        PlayerPrefs.SetInt("SOUND", SOUND ? 1 : 0);
+        PlayerPrefs.SetInt("noAds", noAds ? 1 : 0);
         PlayerPrefs.Save();
     }
 
@@ -58,8 +58,8 @@ public class Preferences : SingletonScriptableObject<Preferences>
         if (PlayerPrefs.HasKey("SOUND"))
         {
             LANG = PlayerPrefs.GetInt("LANG") ==  1 ?  Language.ru : Language.en;
-            SOUND = PlayerPrefs.GetInt("SOUND") == 1 ? true : false;
-            noAds = PlayerPrefs.GetInt("noAds") == 1 ? true : false;
+            SOUND = PlayerPrefs.GetInt("SOUND") == 1;
+            noAds = PlayerPrefs.GetInt("noAds") == 1;
         }
 
         if (PlayerPrefs.HasKey("CurrentVersion"))

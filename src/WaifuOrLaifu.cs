@@ -383,7 +383,7 @@ public class WaifuOrLaifu : MonoBehaviour
         _theRejectedOneVotes.value = choiceMade == Choice.Laifu ? waifuVotes : laifuVotes;
 
         // This runs only after the statistics animation has waited its length.
-        savedData.PlacePersonToFront(currentPerson, choiceMade == Choice.Waifu ? true : false);
+        savedData.PlacePersonToFront(currentPerson, choiceMade == Choice.Waifu);
 
         // Swipes and taps are taken as "next" only from here on, once the values are set.
         activeScreen = Screen.StatisticsReady;
@@ -487,7 +487,7 @@ public class WaifuOrLaifu : MonoBehaviour
         laifuVotes = currentPerson.total_votes - currentPerson.waifu_votes;
         // The shares are float divisions. 30 waifu votes of 120 gives 25 and 75. With zero
         // total_votes this does not throw; both shares become NaN.
-        waifu = ((float)currentPerson.waifu_votes / (float)currentPerson.total_votes) * 100;
+        waifu = ((float)currentPerson.waifu_votes / currentPerson.total_votes) * 100;
         laifu = 100f - waifu;
 
         StartCoroutine(SendAnswer());
@@ -601,7 +601,7 @@ public class WaifuOrLaifu : MonoBehaviour
             // The int overload of Random.Range excludes its upper bound, so the pick lies in
             // [totalAnswered, Count-1]. For example, 3 answered of 10 gives 3..9. The guard above
             // keeps this range non-empty.
-            int randomIndex = UnityEngine.Random.Range(savedData.totalAnswered, savedData.persons.Count);
+            int randomIndex = Random.Range(savedData.totalAnswered, savedData.persons.Count);
             this.currentPerson = savedData.persons[randomIndex];
             _personName_text.text = currentPerson.FULL_NAME.ToUpper();
             _personName_Statistics_text.text = _personName_text.text;
@@ -657,7 +657,7 @@ public class WaifuOrLaifu : MonoBehaviour
             path += savedData.dataName == "WaifuData" ? "Female/" : "Male/";
             path += currentPerson.REVERSE_SPRITE_NAME;
 
-            sprite = Resources.Load<Sprite>(path); ;
+            sprite = Resources.Load<Sprite>(path);
 
             if (sprite == null)
                 return null;
@@ -670,7 +670,7 @@ public class WaifuOrLaifu : MonoBehaviour
 
     public void SetTextColors()
     {
-        Color temp = (Color)currentPerson.textColor;
+        Color temp = currentPerson.textColor;
 
         _personName_text.color = temp;
         _waifu.color = temp;
