@@ -420,10 +420,10 @@ public class MenuController : MonoBehaviour
         activeScreen = Screen.Waiting;
     }
 
-    public void SetGameObjectInteraction(GameObject objectToDesable, bool whatToDo)
+    public void SetGameObjectInteraction(GameObject screenObject, bool isInteractable)
     {
-        objectToDesable.GetComponent<CanvasGroup>().interactable = whatToDo;
-        objectToDesable.GetComponent<CanvasGroup>().blocksRaycasts = whatToDo;
+        screenObject.GetComponent<CanvasGroup>().interactable = isInteractable;
+        screenObject.GetComponent<CanvasGroup>().blocksRaycasts = isInteractable;
     }
 
     /// <summary>

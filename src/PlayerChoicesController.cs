@@ -125,10 +125,10 @@ public class PlayerChoicesController : MonoBehaviour
         InterfaceAnimator.SetTrigger("Loading");
         yield return new WaitForSeconds(InterfaceAnimator.GetCurrentAnimatorStateInfo(0).length);
 
-        Job job3 = Job.make(FadeColor(SingletonScriptableObject<Preferences>.Instance.colorTheme, 3.275f));
+        Job fadeBack = Job.make(FadeColor(SingletonScriptableObject<Preferences>.Instance.colorTheme, 3.275f));
 
         yield return new WaitForSeconds(1f);
-        job3.kill();
+        fadeBack.kill();
         InterfaceAnimator.SetTrigger("Loading Off");
         yield return new WaitForSeconds(1f);
         /* Allow Scene Activation */
@@ -256,7 +256,7 @@ public class PlayerChoicesController : MonoBehaviour
         textComps[0].text = person.FULL_NAME.ToUpper();
         // Uses a float division. For example, 3 of 7 votes gives 42.857, shown as 43.
         textComps[2].text = Mathf.RoundToInt(((float)person.waifu_votes / person.total_votes) * 100f).ToString();
-        CheckForElipsis(textComps[0], false);
+        CheckForEllipsis(textComps[0], false);
     }    
 
     /// <summary>
@@ -264,7 +264,7 @@ public class PlayerChoicesController : MonoBehaviour
     /// character) and add the dots again, recursing until the text fits. For example, "ABCDEF"
     /// becomes "ABCDE..." and then "ABCD...".
     /// </summary>
-    private void CheckForElipsis(Text textComp, bool isEllipsis)
+    private void CheckForEllipsis(Text textComp, bool isEllipsis)
     {
         float maxWidth = textComp.rectTransform.rect.width;
         float preferredWidth = LayoutUtility.GetPreferredWidth(textComp.rectTransform);
@@ -272,7 +272,7 @@ public class PlayerChoicesController : MonoBehaviour
         if (preferredWidth > maxWidth)
         {
             textComp.text = textComp.text.Remove(textComp.text.Length - (isEllipsis?4:1)) + "...";
-            CheckForElipsis(textComp, true);
+            CheckForEllipsis(textComp, true);
         }
     }
 

@@ -540,13 +540,13 @@ public class WaifuOrLaifu : MonoBehaviour
             // Remove throw.
             data = data.Remove(data.Length - 3, 1);
 
-            StatisticsObj[] statistices = JsonHelper.getJsonArray<StatisticsObj>(data);
+            StatisticsObj[] statistics = JsonHelper.getJsonArray<StatisticsObj>(data);
 
             foreach (Person p in savedData.persons)
             {
                 // Persons whose ID is not in the response keep their stored counts. The first
                 // matching entry wins.
-                foreach (StatisticsObj stobj in statistices)
+                foreach (StatisticsObj stobj in statistics)
                 {
                     if (p.ID == stobj.id)
                     {
