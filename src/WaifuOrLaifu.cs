@@ -210,7 +210,7 @@ public class WaifuOrLaifu : MonoBehaviour
 
         AsyncOperation async = SceneManager.LoadSceneAsync("MainScene");
         // Holding activation keeps the new scene from replacing this one while the fade-out plays.
-        // isDone stays false until line 217 allows activation.
+        // isDone stays false until allowSceneActivation is set to true below.
         async.allowSceneActivation = false;
 
         InGameAnimator.SetTrigger("Loading");
@@ -308,8 +308,8 @@ public class WaifuOrLaifu : MonoBehaviour
             if (activeScreen == Screen.Main)
                 _imageRenderer.transform.localPosition = Vector3.Lerp(_imageRenderer.transform.localPosition, defaultRendererPos, Time.deltaTime * smoothFactor);
 
-            // A left swipe counts as Waifu and a right swipe as Laifu (see line 296); either must be
-            // at least swipeLengthNeeded long.
+            // A left swipe counts as Waifu and a right swipe as Laifu (see choiceMade below); either
+            // must be at least swipeLengthNeeded long.
             if ((inputMaster.lastSwipeDetected == InputMaster.SwipeStatus.Left || inputMaster.lastSwipeDetected == InputMaster.SwipeStatus.Right) && Mathf.Abs(inputMaster.swipeVectorX.x) >= swipeLengthNeeded)
             {
                 if (activeScreen == Screen.Main)
