@@ -802,26 +802,26 @@ public class MenuController : MonoBehaviour
     /// </summary>
     IEnumerator MoveObjectSmoothly(GameObject objectToMove, Vector3 distanceToMove, bool moveToDestination)
     {
-        Vector2 temp;
+        Vector2 target;
         if (!moveToDestination)
         {
-            temp = objectToMove.transform.localPosition + distanceToMove;
+            target = objectToMove.transform.localPosition + distanceToMove;
         }
         else
         {
-            temp = distanceToMove;
+            target = distanceToMove;
         }
 
-        while (Mathf.Abs(objectToMove.transform.localPosition.x - temp.x) >= 0.001f)
+        while (Mathf.Abs(objectToMove.transform.localPosition.x - target.x) >= 0.001f)
         {
             // Exponential ease: each frame covers a fixed share of the remaining distance. At 60
             // fps with factor 2, about 3.3 percent per frame.
-            objectToMove.transform.localPosition = Vector3.Lerp(objectToMove.transform.localPosition, temp, Time.deltaTime * transitionSmoothFactor);
+            objectToMove.transform.localPosition = Vector3.Lerp(objectToMove.transform.localPosition, target, Time.deltaTime * transitionSmoothFactor);
             yield return new WaitForEndOfFrame();
         }
         // Snaps to the exact target once within 0.001 so the position does not stay a fraction
         // away.
-        objectToMove.transform.localPosition = temp;
+        objectToMove.transform.localPosition = target;
     }
 
     IEnumerator ScaleObjectSmoothly(GameObject objectToScale, Vector3 vectorToScale, float speed)
@@ -839,15 +839,15 @@ public class MenuController : MonoBehaviour
 
     IEnumerator RotateObjectSmoothly(GameObject objectToRotate, Vector3 vectorToRotate, float speed)
     {
-        Quaternion temp = Quaternion.Euler(vectorToRotate.x, vectorToRotate.y, vectorToRotate.z);
+        Quaternion target = Quaternion.Euler(vectorToRotate.x, vectorToRotate.y, vectorToRotate.z);
 
-        while (Mathf.Abs(objectToRotate.transform.localEulerAngles.z - temp.z) >= 0.001f)
+        while (Mathf.Abs(objectToRotate.transform.localEulerAngles.z - target.z) >= 0.001f)
         {
             objectToRotate.transform.rotation = Quaternion.Slerp
-                    (objectToRotate.transform.rotation, temp, Time.deltaTime * transitionSmoothFactor * speed);
+                    (objectToRotate.transform.rotation, target, Time.deltaTime * transitionSmoothFactor * speed);
             yield return new WaitForEndOfFrame();
         }
-        objectToRotate.transform.rotation = temp;
+        objectToRotate.transform.rotation = target;
     }
 
     /// <summary>

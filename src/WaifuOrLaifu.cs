@@ -334,7 +334,7 @@ public class WaifuOrLaifu : MonoBehaviour
 
     private IEnumerator MoveRendererOut(InputMaster.SwipeStatus direction)
     {
-        Vector2 temp = defaultRendererPos;
+        Vector2 target;
 
         if (direction == InputMaster.SwipeStatus.Left)
         {
@@ -343,19 +343,19 @@ public class WaifuOrLaifu : MonoBehaviour
             if (Random.Range(0, 100) >= 50)
                 SoundManager.instance.RandomizeSfx(waifuSFX);
 
-            temp = leftRendererPos;
+            target = leftRendererPos;
         }
         else
         {
             if (Random.Range(0, 100) >= 75)
                 SoundManager.instance.RandomizeSfx(laifuSFX);
 
-            temp = rightRendererPos;
+            target = rightRendererPos;
         }
 
-        while (Mathf.Abs(_imageRenderer.transform.localPosition.x - temp.x) >= 0.001f)
+        while (Mathf.Abs(_imageRenderer.transform.localPosition.x - target.x) >= 0.001f)
         {
-            _imageRenderer.transform.localPosition = Vector3.Lerp(_imageRenderer.transform.localPosition, temp, Time.deltaTime * smoothFactor);
+            _imageRenderer.transform.localPosition = Vector3.Lerp(_imageRenderer.transform.localPosition, target, Time.deltaTime * smoothFactor);
 
             yield return new WaitForEndOfFrame();
         }
@@ -670,37 +670,37 @@ public class WaifuOrLaifu : MonoBehaviour
 
     public void SetTextColors()
     {
-        Color temp = currentPerson.textColor;
+        Color textColor = currentPerson.textColor;
 
-        _personName_text.color = temp;
-        _waifu.color = temp;
-        _or.color = temp;
-        _laifu.color = temp;
-        _line1.color = temp;
-        _footerBox.color = temp;
-        _infoIcon.color = temp;
-        _footerText.color = temp;
-        _skipText.color = temp;
-        _skipIcon.color = temp;
-        _tutorial_text.color = temp;
-        _heart.color = temp;
-        _heartBroke.color = temp;
-        _arrow1.color = temp;
-        _arrow2.color = temp;
-        _personName_Statistics_text.color = temp;
-        _line2.color = temp;
-        _theChosenOneText.color = temp;
-        _theRejectedOneText.color = temp;
-        _votesLabel1.color = temp;
-        _votesLabel2.color = temp;
-        _percent1.color = temp;
-        _percent2.color = temp;
-        _votes1.color = temp;
-        _votes2.color = temp;
-        _choice1Label.color = temp;
-        _choice2Label.color = temp;
-        _filler1.color = temp;
-        _filler2.color = temp;
+        _personName_text.color = textColor;
+        _waifu.color = textColor;
+        _or.color = textColor;
+        _laifu.color = textColor;
+        _line1.color = textColor;
+        _footerBox.color = textColor;
+        _infoIcon.color = textColor;
+        _footerText.color = textColor;
+        _skipText.color = textColor;
+        _skipIcon.color = textColor;
+        _tutorial_text.color = textColor;
+        _heart.color = textColor;
+        _heartBroke.color = textColor;
+        _arrow1.color = textColor;
+        _arrow2.color = textColor;
+        _personName_Statistics_text.color = textColor;
+        _line2.color = textColor;
+        _theChosenOneText.color = textColor;
+        _theRejectedOneText.color = textColor;
+        _votesLabel1.color = textColor;
+        _votesLabel2.color = textColor;
+        _percent1.color = textColor;
+        _percent2.color = textColor;
+        _votes1.color = textColor;
+        _votes2.color = textColor;
+        _choice1Label.color = textColor;
+        _choice2Label.color = textColor;
+        _filler1.color = textColor;
+        _filler2.color = textColor;
     }
 
     private void GetReferenceToSavedData()
