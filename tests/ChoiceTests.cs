@@ -5,7 +5,7 @@ using UnityEngine.UI;
 using Xunit;
 
 /// <summary>
-/// YourChoice (C1-C3): rounds played first, then the menu's GoToYourChoices, as a player would.
+/// YourChoice: rounds played first, then the menu's GoToYourChoices, as a player would.
 /// </summary>
 public class ChoiceTests
 {
@@ -21,7 +21,7 @@ public class ChoiceTests
     }
 
     [Fact]
-    public void C1_TheHeartsListInAlternatingRowsWithCutNamesAndShares()
+    public void TheHeartsListInAlternatingRowsWithCutNamesAndShares()
     {
         using Game game = new Game();
         game.Play();
@@ -46,7 +46,7 @@ public class ChoiceTests
     }
 
     [Fact]
-    public void C2_SwitchesShowTheOtherListsAndTheTriggerReachesTheAnimator()
+    public void SwitchesShowTheOtherListsAndTheTriggerReachesTheAnimator()
     {
         using Game game = new Game();
         game.Play();
@@ -76,7 +76,7 @@ public class ChoiceTests
     }
 
     [Fact]
-    public void C3_BackShowsAHintThatHidesAndASecondBackReturnsToTheMenu()
+    public void BackShowsAHintThatHidesAndASecondBackReturnsToTheMenu()
     {
         using Game game = new Game();
         game.Run("wait 3", "click MenuController.GoToYourChoices", "wait 4", "key Escape");

@@ -8,7 +8,7 @@ using UnityEngine.UI;
 using Xunit;
 
 /// <summary>
-/// The components and assets that the scenes rest on (L1-L5), run by the engine stand-in.
+/// The components and assets that the scenes rest on, run by the engine stand-in.
 /// </summary>
 public class ComponentTests : System.IDisposable
 {
@@ -48,7 +48,7 @@ public class ComponentTests : System.IDisposable
     }
 
     [Fact]
-    public void L1_RadialFillAnimatesTowardClampedPercentAndCompletesOnce()
+    public void RadialFillAnimatesTowardClampedPercentAndCompletesOnce()
     {
         ProgressRadialBehaviour radial = new GameObject("Radial").AddComponent<ProgressRadialBehaviour>();
         Text percent = new GameObject("Percent").AddComponent<Text>();
@@ -89,7 +89,7 @@ public class ComponentTests : System.IDisposable
     }
 
     [Fact]
-    public void L2_RipplesSpawnEveryRateInCycledColoursGrowFadeAndGo()
+    public void RipplesSpawnEveryRateInCycledColoursGrowFadeAndGo()
     {
         GameObject mascot = new GameObject("Mascot");
         RippleTimer timer = mascot.AddComponent<RippleTimer>();
@@ -122,7 +122,7 @@ public class ComponentTests : System.IDisposable
     }
 
     [Fact]
-    public void L3_AnswersMoveToFrontAndSurviveARestartThenReset()
+    public void AnswersMoveToFrontAndSurviveARestartThenReset()
     {
         Resources.Load<Preferences>("Preferences");
         SavedData waifus = Resources.Load<SavedData>("WaifuData");
@@ -163,7 +163,7 @@ public class ComponentTests : System.IDisposable
     }
 
     [Fact]
-    public void L4_FirstLaunchTakesSystemLanguageThenStoredSettingsWin()
+    public void FirstLaunchTakesSystemLanguageThenStoredSettingsWin()
     {
         File.WriteAllText(Path.Combine(data, "WaifuData.json"), "{}");
         Fresh(SystemLanguage.Belarusian);
@@ -186,7 +186,7 @@ public class ComponentTests : System.IDisposable
     [InlineData("1.3b", true, Language.ru)]
     [InlineData("1.2", false, Language.en)]
     [InlineData("1.4", true, Language.en)]
-    public void L4_VersionChangeKeepsListedSavesWithSystemLanguageAndDeletesOthers(string stored, bool kept, Language language)
+    public void VersionChangeKeepsListedSavesWithSystemLanguageAndDeletesOthers(string stored, bool kept, Language language)
     {
         Resources.Load<Preferences>("Preferences").Save();
         PlayerPrefs.SetString("CurrentVersion", stored);
@@ -200,7 +200,7 @@ public class ComponentTests : System.IDisposable
     }
 
     [Fact]
-    public void L5_NamesFollowTheLanguageAndSpriteNamesStayEnglish()
+    public void NamesFollowTheLanguageAndSpriteNamesStayEnglish()
     {
         Preferences preferences = Resources.Load<Preferences>("Preferences");
         SavedData waifus = Resources.Load<SavedData>("WaifuData");

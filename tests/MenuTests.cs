@@ -4,7 +4,7 @@ using UnityEngine.UI;
 using Xunit;
 
 /// <summary>
-/// MainScene (M1-M8), driven through the Player as a player would.
+/// MainScene, driven through the Player as a player would.
 /// </summary>
 public class MenuTests
 {
@@ -20,7 +20,7 @@ public class MenuTests
     }
 
     [Fact]
-    public void M1_StartAppliesTheSystemLanguageFirstThenTheStoredLanguageAndSound()
+    public void StartAppliesTheSystemLanguageFirstThenTheStoredLanguageAndSound()
     {
         using Game game = new Game(language: SystemLanguage.Ukrainian);
         game.Run("wait 0.1");
@@ -37,7 +37,7 @@ public class MenuTests
     }
 
     [Fact]
-    public void M2_MenuShowsAndTheReviewPromptOpensOnceAfterSevenStatisticsScreens()
+    public void MenuShowsAndTheReviewPromptOpensOnceAfterSevenStatisticsScreens()
     {
         using Game game = new Game();
         preferences.backToMenu = 7;
@@ -49,7 +49,7 @@ public class MenuTests
     }
 
     [Fact]
-    public void M3_BackShowsAHintForThreeSecondsAndABackWithinThemQuits()
+    public void BackShowsAHintForThreeSecondsAndABackWithinThemQuits()
     {
         using Game game = new Game();
         game.Run("wait 3", "key Escape", "wait 1");
@@ -64,7 +64,7 @@ public class MenuTests
     }
 
     [Fact]
-    public void M4_ModeScreenRipplesGoesBackAndLoadsPlaySceneWithTheChosenMode()
+    public void ModeScreenRipplesGoesBackAndLoadsPlaySceneWithTheChosenMode()
     {
         using Game game = new Game();
         game.Run("wait 3", "click MenuController.GoToModeScreen", "wait 7");
@@ -84,7 +84,7 @@ public class MenuTests
     }
 
     [Fact]
-    public void M5_SettingsToggleSoundAndLanguageAndStoreThemAndResetSetsTheFlag()
+    public void SettingsToggleSoundAndLanguageAndStoreThemAndResetSetsTheFlag()
     {
         using Game game = new Game();
         game.Run("wait 3", "click MenuController.GoToSettingsScreen", "wait 4");
@@ -111,7 +111,7 @@ public class MenuTests
     }
 
     [Fact]
-    public void M6_ASuggestionReachesTheServerAndIsThankedEvenWhenTheServerIsDown()
+    public void ASuggestionReachesTheServerAndIsThankedEvenWhenTheServerIsDown()
     {
         using Game game = new Game();
         Suggest(game);
@@ -129,7 +129,7 @@ public class MenuTests
     }
 
     [Fact]
-    public void M7_ReviewOpensAndClosesAndItsLinksOpenTheBrowser()
+    public void ReviewOpensAndClosesAndItsLinksOpenTheBrowser()
     {
         using Game game = new Game();
         game.Run("wait 3", "click MenuController.OpenReview ReviewScreen", "wait 2.5");
@@ -147,7 +147,7 @@ public class MenuTests
     }
 
     [Fact]
-    public void M8_YourChoicesLoadsOnceTheMenuHasHidden()
+    public void YourChoicesLoadsOnceTheMenuHasHidden()
     {
         using Game game = new Game();
         game.Run("wait 3", "click MenuController.GoToYourChoices", "wait 1");

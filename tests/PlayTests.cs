@@ -8,7 +8,7 @@ using UnityEngine.UI;
 using Xunit;
 
 /// <summary>
-/// PlayScene (P1-P12): menu, mode, then the round, driven through the Player as a player would.
+/// PlayScene: menu, mode, then the round, driven through the Player as a player would.
 /// </summary>
 public class PlayTests
 {
@@ -36,7 +36,7 @@ public class PlayTests
     }
 
     [Fact]
-    public void P1_SavedAnswersLoadAndServerCountsMergeByIdAndAreSaved()
+    public void SavedAnswersLoadAndServerCountsMergeByIdAndAreSaved()
     {
         using Game game = new Game();
         game.Play();
@@ -54,7 +54,7 @@ public class PlayTests
     }
 
     [Fact]
-    public void P2_AnUnansweredPersonShowsInTheLanguageWithHerColoursAndTheTutorial()
+    public void AnUnansweredPersonShowsInTheLanguageWithHerColoursAndTheTutorial()
     {
         using Game game = new Game(language: SystemLanguage.Russian);
         game.Play();
@@ -75,7 +75,7 @@ public class PlayTests
     }
 
     [Fact]
-    public void P2_WithoutArtThePersonGetsTheFallbackColour()
+    public void WithoutArtThePersonGetsTheFallbackColour()
     {
         string copy = Directory.CreateTempSubdirectory().FullName;
         foreach (string file in Directory.GetFiles(Resources.root, "*", SearchOption.AllDirectories).Where(f => !f.Contains("Female")))
@@ -101,7 +101,7 @@ public class PlayTests
     }
 
     [Fact]
-    public void P3_ALongEnoughSwipeLeftVotesWaifuAndRightVotesLaifu()
+    public void ALongEnoughSwipeLeftVotesWaifuAndRightVotesLaifu()
     {
         using Game game = new Game();
         game.Play();
@@ -135,7 +135,7 @@ public class PlayTests
     }
 
     [Fact]
-    public void P4_ATapAKeyOrASwipeOnTheStatisticsBringsTheNextPerson()
+    public void ATapAKeyOrASwipeOnTheStatisticsBringsTheNextPerson()
     {
         using Game game = new Game();
         game.Play();
@@ -152,7 +152,7 @@ public class PlayTests
     }
 
     [Fact]
-    public void P5_SkipMovesOnWithoutAVote()
+    public void SkipMovesOnWithoutAVote()
     {
         using Game game = new Game();
         game.Play();
@@ -166,7 +166,7 @@ public class PlayTests
     }
 
     [Fact]
-    public void P6_WhenEveryoneIsAnsweredTheNoMoreScreenShows()
+    public void WhenEveryoneIsAnsweredTheNoMoreScreenShows()
     {
         using Game game = new Game();
         game.Play();
@@ -180,7 +180,7 @@ public class PlayTests
     }
 
     [Fact]
-    public void P7_HusbandoModePlaysTheHusbandos()
+    public void HusbandoModePlaysTheHusbandos()
     {
         using Game game = new Game();
         game.Play(false);
@@ -200,7 +200,7 @@ public class PlayTests
     }
 
     [Fact]
-    public void P8_ResetInSettingsClearsTheAnswersOnTheNextRound()
+    public void ResetInSettingsClearsTheAnswersOnTheNextRound()
     {
         using Game game = new Game();
         game.Play();
@@ -215,7 +215,7 @@ public class PlayTests
     }
 
     [Fact]
-    public void P9_LicenceDetailsOpenAnyKeyClosesThemAndTheLinksOpen()
+    public void LicenceDetailsOpenAnyKeyClosesThemAndTheLinksOpen()
     {
         using Game game = new Game();
         game.Play();
@@ -235,7 +235,7 @@ public class PlayTests
     }
 
     [Fact]
-    public void P10_BackShowsTheReturnTabAndASecondBackReturnsToTheMenu()
+    public void BackShowsTheReturnTabAndASecondBackReturnsToTheMenu()
     {
         using Game game = new Game();
         game.Play();
@@ -250,7 +250,7 @@ public class PlayTests
     }
 
     [Fact]
-    public void P11_BannerLiftsTheFooterOnceAndAnInterstitialFollowsFiveStatistics()
+    public void BannerLiftsTheFooterOnceAndAnInterstitialFollowsFiveStatistics()
     {
         using Game game = new Game();
         Assert.Contains("[ads] banner shown", game.Play());
@@ -268,7 +268,7 @@ public class PlayTests
     }
 
     [Fact]
-    public void P12_WithTheServerDownTheErrorsAreLoggedAndStoredCountsStay()
+    public void WithTheServerDownTheErrorsAreLoggedAndStoredCountsStay()
     {
         using Game game = new Game(serverUp: false);
         Assert.Contains("WWW Error: Connection refused", game.Play());
