@@ -44,7 +44,7 @@ public class Person : ScriptableObject
     {
         get
         {
-            return (SingletonScriptableObject<Preferences>.Instance.LANG == Language.ru ? last_name_ru : last_name_en);
+            return SingletonScriptableObject<Preferences>.Instance.LANG == Language.ru ? last_name_ru : last_name_en;
         }
     }
     /// <summary>
